@@ -54,8 +54,9 @@ namespace C310RDX
             FSVersion();
 
             // Must run after read_settings. When a saved unit is non-zero, UnitChange turns this 0
-            // back into the saved index.
+            // back into the saved index. After that every pick stays.
             cmb_unit.SelectedIndex = 0;
+            unitinit = true;
         }
         public static T GetValue<T>(string registryKeyPath, string value, T defaultValue = default(T))
         {
@@ -68,6 +69,7 @@ namespace C310RDX
         {
             var is_redux = false;
             var is_redick = false;
+            sim_paths.Clear();
 
             try
             {
