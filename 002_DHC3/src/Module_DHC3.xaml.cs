@@ -473,9 +473,13 @@ namespace DHC3
                                         rbx_radios_gps_rxp.IsChecked = true;
                                         cbx_radios_other_weatherradar.IsChecked = true;
                                         break;
-                                    // Any unrecognised value, including "single_wx" and the empty
-                                    // string, falls back to Default without weather radar.
-                                    default: // single_wx
+                                    case "single_wx":
+                                        rbx_radios_gps_none.IsChecked = true;
+                                        cbx_radios_other_weatherradar.IsChecked = true;
+                                        break;
+                                    // Any unrecognised value, including the empty string, falls
+                                    // back to Default without weather radar.
+                                    default:
                                         rbx_radios_gps_none.IsChecked = true;
                                         cbx_radios_other_weatherradar.IsChecked = false;
                                         break;
@@ -709,10 +713,11 @@ namespace DHC3
 		}
 		/// <summary>
 		/// Collects the install folders of each simulator found in HKCU into sim_paths. Each call
-		/// appends, and nothing here clears the list, so a second call adds the same paths again.
+		/// starts from an empty list, so a repeated call does not add the same paths again.
 		/// </summary>
 		public void FSVersion()
 		{
+			sim_paths.Clear();
 			bool fsx_steam_coexist = false;
 			bool coexist_key_exists = false;
 			try
