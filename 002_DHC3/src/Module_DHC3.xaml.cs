@@ -284,10 +284,7 @@ namespace DHC3
 
                 // This runs only after the settings file has been closed, so a failure in the
                 // aircraft edit cannot leave the settings file half-written.
-                readwrite_aircraftcfg();
-
-
-                return true;
+                return readwrite_aircraftcfg();
 			}
 			catch (Exception e)
 			{
@@ -847,10 +844,11 @@ namespace DHC3
 		{
 			// Aircraft.cfg airplane title tags
 			int line_num = 0;
+			bool saved = true;
 			foreach (string path in sim_paths)
 			{
-				// Any exception skips the rest of this sim path's variants, including ones not yet
-				// processed, and goes on to the next path. Nothing is reported to the user.
+				// Any exception is shown to the user and skips the rest of this sim path's variants,
+				// including ones not yet processed, and goes on to the next path.
 				try
 				{
 					string[] aircraft_titles =
@@ -922,9 +920,13 @@ namespace DHC3
 					}
 
 				}
-				catch { }
+				catch (Exception e)
+				{
+					MessageBox.Show("There was an error writing the Aircraft.cfg file.\r\n\r\nException text:\r\n"+e.ToString(), "I/O Error", MessageBoxButton.OK, MessageBoxImage.Error);
+					saved = false;
+				}
 			}
-			return false;
+			return saved;
 		}
 	}
 

@@ -344,7 +344,7 @@ namespace C310RDX
                     var air_path = Path.Combine(sim_path, @"SimObjects\Airplanes\MV_C310R\panel" + @"\");
                     var pan_path = air_path + @"PanelConfigs" + @"\";
                     // Only the panel folder is checked. If PanelConfigs or the chosen file is
-                    // missing, File.Copy throws and this simulator is skipped.
+                    // missing, File.Copy throws, the error is shown and this simulator is skipped.
                     if (Directory.Exists(air_path))
                     {
                         string[] filenames = {
@@ -376,7 +376,7 @@ namespace C310RDX
 
                         // The filenames array must keep the same order and count (20) as the
                         // cmb_unit items. With no selection the index is -1, which throws and is
-                        // swallowed by the catch below.
+                        // shown by the catch below.
                         var pan_home = pan_path + filenames[this.cmb_unit.SelectedIndex];
                         var pan_away = air_path + "panel.cfg";
 
@@ -385,9 +385,9 @@ namespace C310RDX
                         File.Copy(pan_home, pan_away, true);
                     }
                 }
-                catch
+                catch (Exception exc)
                 {
-
+                    MessageBox.Show($"There was an error writing the panel.cfg file.\r\n\r\nException text:\r\n{exc}", "I/O Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
 
