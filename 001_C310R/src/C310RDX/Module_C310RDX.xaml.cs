@@ -67,8 +67,8 @@ namespace C310RDX
 
         public void FSVersion()
         {
-            var is_redux = false;
-            var is_redick = false;
+            var fsx_steam_coexist = false;
+            var coexist_key_exists = false;
             sim_paths.Clear();
 
             try
@@ -78,10 +78,10 @@ namespace C310RDX
                 var co_existence = GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Microsoft Games\Flight Simulator - Steam Edition", @"Co-Existence", -1);
                 if (co_existence != -1)
                 {
-                    is_redick = true;
+                    coexist_key_exists = true;
                     if (co_existence == 1)
                     {
-                        is_redux = true;
+                        fsx_steam_coexist = true;
                     }
                 }
             }
@@ -89,17 +89,17 @@ namespace C310RDX
 
             // The Flight Simulator 10.0 path is read here only when the Steam value is missing or
             // equals 1. Otherwise the block below reads it, so it is never added twice.
-            if (is_redux || !is_redick)
+            if (fsx_steam_coexist || !coexist_key_exists)
             {
                 try
                 {
-                    var fs9_path = GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Microsoft Games\Flight Simulator\10.0", @"AppPath", (string)null);
-                    if (fs9_path != null)
+                    var retail_path = GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Microsoft Games\Flight Simulator\10.0", @"AppPath", (string)null);
+                    if (retail_path != null)
                     {
                         // Registry strings can carry embedded NUL characters, and Path.Combine
                         // rejects those as invalid path characters.
-                        fs9_path = fs9_path.Replace("\0", "");
-                        sim_paths.Add(fs9_path);
+                        retail_path = retail_path.Replace("\0", "");
+                        sim_paths.Add(retail_path);
                     }
                 }
                 catch (Exception) { }
@@ -107,11 +107,11 @@ namespace C310RDX
             try
             {
                 string simulator_path = null;
-                if (is_redux)
+                if (fsx_steam_coexist)
                 {
                     simulator_path = GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Microsoft Games\Flight Simulator - Steam Edition\10.0", @"AppPath", (string)null);
                 }
-                else if (is_redick)
+                else if (coexist_key_exists)
                 {
                     simulator_path = GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Microsoft Games\Flight Simulator\10.0", @"AppPath", (string)null);
                 }
