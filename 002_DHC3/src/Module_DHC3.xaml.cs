@@ -419,7 +419,6 @@ namespace DHC3
                             // write_settings writes "wxr" before "panel", the panel line decides
                             // the radar state.
                             case "panel":
-                                string actual = get_radio_string();
                                 switch (val_array[1])
                                 {
                                     case "mv530_430":
